@@ -55,6 +55,16 @@ namespace Elrotix.API.QH360.Tests
             request.postResponse(null, server.Url);
             request.GetRes(ref res);
             Assert.Equal(ResultStatus.DataIsEmpty, res.Status);
+
+            using TestServer gzipped = new TestServer((200, "{\"ok\":\"中文\"}", "Content-Encoding=gzip"), (500, "{\"failures\":[]}", "Content-Encoding=gzip"));
+            request = NewRequest(Headers);
+            request.postResponse(null, gzipped.Url);
+            Assert.Equal("gzip", gzipped.Requests[0].Headers["Accept-Encoding"]);
+            Assert.Equal("{\"ok\":\"中文\"}", request.data);
+            request = NewRequest(Headers);
+            request.MaxExceptionCount = 1;
+            Assert.Throws<WebException>(() => request.postResponse(null, gzipped.Url));
+            Assert.Equal("{\"failures\":[]}", request.data);
         }
 
         [Fact]

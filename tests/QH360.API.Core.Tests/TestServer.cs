@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -10,7 +11,7 @@ using System.Threading.Tasks;
 namespace Elrotix.API.QH360.Tests
 {
     /// <summary>
-    /// 测试用API服务器：127.0.0.1上的HttpListener，依次给出预设的回复（最后一个重复），并记下收到的请求
+    /// 测试用API服务器：127.0.0.1上的HttpListener，依次给出预设的回复（最后一个重复；头部有Content-Encoding=gzip时压缩回复），并记下收到的请求
     /// </summary>
     internal class TestServer : IDisposable
     {
@@ -38,6 +39,12 @@ namespace Elrotix.API.QH360.Tests
                     foreach (string header in (reply.Headers ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
                         context.Response.Headers[header.Split('=')[0]] = header.Split('=')[1];
                     byte[] data = Encoding.UTF8.GetBytes(reply.Body);
+                    if (context.Response.Headers["Content-Encoding"] == "gzip")
+                    {
+                        MemoryStream zipped = new MemoryStream();
+                        using (GZipStream gzip = new GZipStream(zipped, CompressionMode.Compress)) gzip.Write(data, 0, data.Length);
+                        data = zipped.ToArray();
+                    }
                     context.Response.OutputStream.Write(data, 0, data.Length);
                     context.Response.Close();
                 }

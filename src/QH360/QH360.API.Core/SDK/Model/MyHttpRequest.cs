@@ -126,6 +126,7 @@ namespace Elrotix.API.QH360.SDK.Model
                 webRequest.CookieContainer = new CookieContainer();
                 webRequest.Method = "POST";
                 webRequest.Headers.Set("Accept-Encoding", "gzip");
+                webRequest.AutomaticDecompression = DecompressionMethods.GZip;
                 webRequest.KeepAlive = false;
                 webRequest.ProtocolVersion = HttpVersion.Version10;
                 webRequest.UserAgent = @"curl/7.28.1";
