@@ -48,7 +48,7 @@ namespace Elrotix.API.QH360.Tests
             request.GetRes(ref res);
 
             Assert.Equal((ResultStatus.Succeed, 7, 2, 998), (res.Status, res.ResultCode, res.QuotaCost, res.QuotaRemain));
-            Assert.Same(res, QhApiGlobal.CurruntResult);
+            Assert.Same(res, QhApiGlobal.CurrentResult);
             Assert.Equal("{\"ok\":1}", request.data);
 
             request = NewRequest(Headers);

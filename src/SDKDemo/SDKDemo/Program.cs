@@ -14,16 +14,16 @@ namespace Elrotix.API.QH360.SDKDemo
     {
         internal static int Main(string[] args)
         {
-            APIParent aPIParent = new APIParent();
-            aPIParent.ServiceType = ServiceType.account;
-            aPIParent.AuthHeader = new PostHeaders
+            APIParent apiParent = new APIParent();
+            apiParent.ServiceType = ServiceType.account;
+            apiParent.AuthHeader = new PostHeaders
             {
                 apiKey = Environment.GetEnvironmentVariable("QH360_API_KEY"),
                 accessToken = Environment.GetEnvironmentVariable("QH360_ACCESS_TOKEN"),
                 serveToken = Environment.GetEnvironmentVariable("QH360_SERVE_TOKEN")
             };
 
-            MyHttpRequest request = new MyHttpRequest(aPIParent);
+            MyHttpRequest request = new MyHttpRequest(apiParent);
             request.methodType = MethodType.getInfo;
 
             bool hasUrl = args.Length > 0 && (args[0].StartsWith("http://") || args[0].StartsWith("https://"));

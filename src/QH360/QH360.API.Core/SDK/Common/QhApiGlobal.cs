@@ -10,6 +10,6 @@ namespace Elrotix.API.QH360.SDK.Common
         /// <summary>
         /// 最近一次请求的结果
         /// </summary>
-        public static Result CurruntResult { get; set; }
+        public static Result CurrentResult { get; set; }
     }
 }

@@ -34,39 +34,39 @@ namespace Elrotix.API.QH360.SDK.Model
         {
             Encoding encoding = MyConfig.PostEncoding;
 
-            String aa = "format=" + Format.JSON.ToString();
+            String postDataStr = "format=" + Format.JSON.ToString();
 
             if (null != parameters)
             {
-                foreach (MyPostParameter my in parameters)
+                foreach (MyPostParameter parameter in parameters)
                 {
-                    string key = my.Name;
-                    object val = my.Value;
+                    string key = parameter.Name;
+                    object val = parameter.Value;
                     string strVal = "";
                     if (val != null)
                     {
                         strVal = val.ToString();
                         strVal = HttpUtility.UrlEncode(strVal, MyConfig.PostEncoding);
                     }
-                    aa += "&" + key + "=" + strVal;
+                    postDataStr += "&" + key + "=" + strVal;
                 }
             }
 
-            string message = "ServiceType:" + serviceType.ToString() + "\t\nMethodType:" + methodType.ToString() + "\t\nParameters:" + aa;
+            string message = "ServiceType:" + serviceType.ToString() + "\t\nMethodType:" + methodType.ToString() + "\t\nParameters:" + postDataStr;
 
             this.postParStr = message;
 
             log.Info(message);
 
 
-            byte[] postDataTemp = encoding.GetBytes(aa);
+            byte[] postDataTemp = encoding.GetBytes(postDataStr);
 
             return postDataTemp;
 
         }
 
         private string postParStr = string.Empty;
-        private volatile bool isWebExpetionErr = true;
+        private volatile bool isWebExceptionErr = true;
         /// <summary>
         /// 请求返回
         /// </summary>
@@ -203,7 +203,7 @@ namespace Elrotix.API.QH360.SDK.Model
                     #endregion
                 }
 
-                isWebExpetionErr = false;
+                isWebExceptionErr = false;
 
             }
             catch (WebException ex)
@@ -218,7 +218,7 @@ namespace Elrotix.API.QH360.SDK.Model
                         webRequest.Abort(); webRequest = null;
                     }
                     this.postResponse(postData, url);
-                    if (!isWebExpetionErr) return;
+                    if (!isWebExceptionErr) return;
                 }
                 status = ResultStatus.Fail;
 
@@ -266,12 +266,12 @@ namespace Elrotix.API.QH360.SDK.Model
             ServicePointManager.SetTcpKeepAlive(true, keepAliveTimeOut, keepAliveInterval); // 能保持10秒与我们的服务器保存TCP长连接
         }
 
-        internal MyHttpRequest(API.APIParent aPIParent) : this()
+        internal MyHttpRequest(API.APIParent apiParent) : this()
         {
-            this.authHeader = aPIParent.AuthHeader;
-            this.webTimeOut = aPIParent.WebTimeOut;
-            this.webProxy = aPIParent.WebProxy;
-            this.serviceType = aPIParent.ServiceType;
+            this.authHeader = apiParent.AuthHeader;
+            this.webTimeOut = apiParent.WebTimeOut;
+            this.webProxy = apiParent.WebProxy;
+            this.serviceType = apiParent.ServiceType;
         }
 
         internal void GetRes(ref Result res)
@@ -281,7 +281,7 @@ namespace Elrotix.API.QH360.SDK.Model
             res.QuotaCost = QuotaCost;
             res.QuotaRemain = QuotaRemain;
 
-            QhApiGlobal.CurruntResult = res;
+            QhApiGlobal.CurrentResult = res;
         }
 
 
