@@ -39,9 +39,9 @@ namespace Elrotix.API.QH360.SDK.Common
             Hierarchy hierarchy = (Hierarchy)LogManager.GetRepository(loggerRepository.Name);
 
             // 动态修改级别，把级别替换成我们想用的级别。  
-            hierarchy.Root.Level = (Level)hierarchy.LevelMap[level.ToString()];
+            hierarchy.Root.Level = hierarchy.LevelMap[level.ToString()];
 
-            BasicConfigurator.Configure(loggerRepository, appender); ;
+            BasicConfigurator.Configure(loggerRepository, appender);
 
             hierarchy.Configured = true;  //这是保证一切依次执行到这里并以下面输出  
 

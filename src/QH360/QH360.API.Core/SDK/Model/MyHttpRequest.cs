@@ -32,8 +32,6 @@ namespace Elrotix.API.QH360.SDK.Model
 
         private byte[] getPostData(List<MyPostParameter> parameters)
         {
-            Encoding encoding = MyConfig.PostEncoding;
-
             String postDataStr = "format=" + Format.JSON.ToString();
 
             if (null != parameters)
@@ -59,9 +57,7 @@ namespace Elrotix.API.QH360.SDK.Model
             log.Info(message);
 
 
-            byte[] postDataTemp = encoding.GetBytes(postDataStr);
-
-            return postDataTemp;
+            return MyConfig.PostEncoding.GetBytes(postDataStr);
 
         }
 
@@ -90,7 +86,7 @@ namespace Elrotix.API.QH360.SDK.Model
         /// <param name="postData"></param>
         private void postResponse(byte[] postData)
         {
-            string url = string.Format("https://api.e.360.cn/{0}/{1}/{2}", "1.0", this.serviceType.ToString(), this.methodType.ToString());
+            string url = string.Format(MyConfig.APIHostUrl, MyConfig.Version, this.serviceType.ToString(), this.methodType.ToString());
             postResponse(postData, url);
         }
 
