@@ -8,7 +8,6 @@ using System.IO;
 using Elrotix.API.QH360.SDK.Common;
 using System.Threading;
 using System.Web;
-using System.Text;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 
